@@ -1,0 +1,55 @@
+using UnityEngine;
+
+public enum FlashAnimStatus
+{
+    STATE_NONE,
+    STATE_RUNING
+}
+
+public class FlashAnimScript : MonoBehaviour {
+	//显示的图片集 
+	public Texture2D[] texs = new Texture2D [0]; 
+	
+	public Texture2D tex;
+
+	private float fps = 10;
+
+    public float time;
+	
+	private int nowFram;
+
+	public FlashAnimStatus  status;
+
+	// Use this for initialization
+	void Start () {		
+	}
+	
+	// Update is called once per frame
+	void Update () {
+        if (status == FlashAnimStatus.STATE_RUNING)
+        {
+
+            time += Time.deltaTime;
+
+            if (time >= 1 / fps)
+            {
+                nowFram++;
+                time = 0;
+            }
+
+            if (nowFram < texs.Length)
+            {
+                gameObject.GetComponent<Renderer>().material.mainTexture = (Texture)texs[nowFram];
+            }
+            else
+            {
+                nowFram = 0;
+            }
+        }
+
+	    if (status == FlashAnimStatus.STATE_NONE)
+        {
+            gameObject.GetComponent<Renderer>().material.mainTexture = (Texture)tex;
+        }
+	}
+}
