@@ -50,7 +50,7 @@ public class GameTests {
     [Fact]
     public void AKeyStartsARoundAndPutsTheLastPanelBack() {
         int total = Main.numTotal, last = StartRound(KeyCode.Alpha0);
-        Engine.Frame(KeyCode.Alpha0 + last);
+        Engine.Frame(KeyCode.Alpha0 + last % 9 + 1);
         Engine.Frame();
         Engine.sounds.Clear();
         Engine.Frame(KeyCode.Keypad0);
@@ -86,9 +86,13 @@ public class GameTests {
         var bitten = new HashSet<int>();
         for (int round = 0; round < 200 && bitten.Count < 9; round++) {
             int bites = Main.numBite, done = Main.numComplete, target = StartRound(start);
+            for (int frame = round % 2 * 40; frame > 0; frame--) {
+                Engine.Frame(); // every other bite late in the drop, when its wall is on its second picture
+            }
             Engine.sounds.Clear();
             Engine.Frame(keys + (right ? 10 - target : target));
-            Engine.Frame();
+            var walls = Enumerable.Range(0, 55).Select(frame => { Engine.Frame(); return Picture(main.bgWall); }).ToList();
+            Assert.InRange(walls.Count(wall => wall == main.bitePic[1]), 24, 27); // the bite's animation, 0.5 s a picture
             Assert.Equal((bites + 1, done + 1), (Main.numBite, Main.numComplete));
             Assert.Equal(new[] { "sucMic", "biteMic", "hitMic" }, Engine.sounds);
             Assert.Same(main.boneBitePic[1], Picture(main.panel[target - 1]));
@@ -162,9 +166,11 @@ public class GameTests {
         Click(410, 575);
         var counts = new[] { "", "Bite:", Main.numBite + "", "Done:", Main.numComplete + "", "Total:", total + "" };
         Assert.Equal(counts.Append("[Restart]").Append("[Quit]"), Engine.texts.SkipWhile(t => t != "[Result]").Skip(1));
+        Engine.sounds.Clear();
         Engine.Frame(KeyCode.Alpha0);
         Engine.Frame();
         Assert.Equal(total, Main.numTotal);
+        Assert.Empty(Engine.sounds); // no hitMic again and again
     }
 
     [Fact]
@@ -226,7 +232,7 @@ public class GameTests {
     public void NoPanelIsPickedTwiceInARow() {
         int last = StartRound(KeyCode.Alpha0);
         for (int round = 0; round < 40; round++) {
-            Engine.Frame(KeyCode.Alpha0 + last);
+            Engine.Frame(KeyCode.Alpha0 + last % 9 + 1);
             Engine.Frame();
             int next = StartRound(KeyCode.Alpha0);
             Assert.NotEqual(last, next);

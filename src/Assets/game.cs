@@ -227,6 +227,7 @@ public class Main : MonoBehaviour {
 
                     if(msgReceive == randNum) {
                         numBite++;
+                        numComplete++;
                         if (sucMic.isPlaying) { 
                             sucMic.Stop(); 
                         }
@@ -235,6 +236,7 @@ public class Main : MonoBehaviour {
                             biteMic.Stop();
                         }
                         biteMic.Play();                  
+                        nowFrame = 0;
                         gameState = STATE_BITE;
                     } else if (msgReceive != -1){
                         if (failMic.isPlaying) {
@@ -264,14 +266,13 @@ public class Main : MonoBehaviour {
                 if (nowFrame >= 2 && Time.time - timeFirstFrame > 0.2f) {                                    
                         nowFrame = 0;
                         msg = str15;
+                        if (hitMic.isPlaying) { 
+                                hitMic.Stop();
+                        }
+                        hitMic.Play();
+                        gameState = STATE_WAITING;
+                        bPause = false;
                 }
-                numComplete++;
-                if (hitMic.isPlaying) { 
-                        hitMic.Stop();
-                }
-                hitMic.Play();
-                gameState = STATE_WAITING;
-                bPause = false;
                 break;
             case STATE_WRONG:
                 flgStart.status = FlashAnimStatus.STATE_NONE;
@@ -298,10 +299,12 @@ public class Main : MonoBehaviour {
                     panel[randNum - 1].GetComponent<Renderer>().enabled = true;
                     panel[randNum - 1].GetComponent<Renderer>().material.mainTexture = (Texture)boneBitePic[2];
                 }
-                if (hitMic.isPlaying) { 
-                        hitMic.Stop();
+                if (!bWinShow) {
+                    if (hitMic.isPlaying) { 
+                            hitMic.Stop();
+                    }
+                    hitMic.Play();
                 }
-                hitMic.Play();
                 gameState = STATE_WAITING;
                 bPause = false;
                 break;
