@@ -16,7 +16,7 @@ public class FlashAnimScript : MonoBehaviour {
 
     public float time;
 	
-	private int nowFram;
+	private int nowFrame;
 
 	public FlashAnimStatus  status;
 
@@ -33,17 +33,17 @@ public class FlashAnimScript : MonoBehaviour {
 
             if (time >= 1 / fps)
             {
-                nowFram++;
+                nowFrame++;
                 time = 0;
             }
 
-            if (nowFram < texs.Length)
+            if (nowFrame < texs.Length)
             {
-                gameObject.GetComponent<Renderer>().material.mainTexture = (Texture)texs[nowFram];
+                gameObject.GetComponent<Renderer>().material.mainTexture = (Texture)texs[nowFrame];
             }
             else
             {
-                nowFram = 0;
+                nowFrame = 0;
             }
         }
 
