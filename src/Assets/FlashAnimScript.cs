@@ -39,7 +39,7 @@ public class FlashAnimScript : MonoBehaviour {
 
             if (nowFrame < texs.Length)
             {
-                gameObject.GetComponent<Renderer>().material.mainTexture = (Texture)texs[nowFrame];
+                gameObject.GetComponent<Renderer>().material.mainTexture = texs[nowFrame];
             }
             else
             {
@@ -49,7 +49,7 @@ public class FlashAnimScript : MonoBehaviour {
 
 	    if (status == FlashAnimStatus.STATE_NONE)
         {
-            gameObject.GetComponent<Renderer>().material.mainTexture = (Texture)tex;
+            gameObject.GetComponent<Renderer>().material.mainTexture = tex;
         }
 	}
 }
